@@ -64,8 +64,7 @@ public class SpawnController : MonoBehaviour {
 		Collider nearest = null;
 		float nearestDist = Mathf.Infinity;
 
-		// Starts at 1, so the first collider found is never a candidate for nearest.
-		for (int i = 1; i < colliders.Length; ++i) {
+		for (int i = 0; i < colliders.Length; ++i) {
 			if (colliders[i].gameObject.tag != "SpawnPoint") {
 				continue;
 			}
