@@ -53,7 +53,8 @@ namespace UnityEngine {
 				go.components.ForEach(c => c.destroyed = true);
 			}
 			doomed.Clear();
-			Input.previous = new HashSet<KeyCode>(Input.keys);
+			Input.previous.Clear();
+			Input.previous.UnionWith(Input.keys);
 			Input.keys.Clear();
 		}
 
@@ -89,7 +90,7 @@ namespace UnityEngine {
 	public static class Input {
 		/// <summary>The keys and mouse buttons that the host holds in this frame.</summary>
 		public static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		internal static HashSet<KeyCode> previous = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> previous = new HashSet<KeyCode>();
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previous.Contains(key); }
