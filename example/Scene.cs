@@ -14,7 +14,7 @@ public static class Scene {
 		new Vector3(50, 3, 50), new Vector3(-90, 3, 70), new Vector3(140, 3, -40),
 	};
 
-	public static Player Build() {
+	public static void Build() {
 		Engine.Clear();
 		var food = Prefab<Food>("Food");
 		var evilFood = Prefab<EvilFood>("EvilFood");
@@ -95,7 +95,6 @@ public static class Scene {
 		neutral.fox.AddComponent<Renderer>().material = neutral.regularFur;
 		neutral.chicken = Make("Chicken", "Untagged", neutral.gameObject);
 		neutral.chicken.AddComponent<Renderer>();
-		return player;
 	}
 
 	private static GameObject Make(string name, string tag = "Untagged", GameObject parent = null) {
