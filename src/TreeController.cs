@@ -11,7 +11,7 @@ public class TreeController : MonoBehaviour
 	
 	private Player getPlayer()
 	{
-		return gameObject.GetComponent ( "Player" ) as Player;
+		return GameObject.FindGameObjectWithTag ( "Player" ).GetComponent ( "Player" ) as Player;
 	}
 	
 	private void Update()
@@ -26,8 +26,6 @@ public class TreeController : MonoBehaviour
 		if (Random.value < 0.5f)
 			return;
 		
-		// This only finds a Player on the tree's own GameObject. Without one, pl is null and the
-		// Scared check throws.
 		Player pl = getPlayer();
 		
 		if (pl.Scared)

@@ -403,11 +403,16 @@ public class JobTests {
 
 	[Fact]
 	public void AmbientSounds_ChirpOrCreakWhileScared() {
+		var tree = new GameObject("Tree");
+		tree.AddComponent<AudioSource>();
+		tree.AddComponent<TreeController>().creek = new AudioClip("Creak");
 		// Each 10 s tick comes a frame late at most.
 		Assert.InRange(WaitFor("sound Player: Chirp", 150) % 10, 0, 1);
 		player.fear = 0.6f;
 		Assert.InRange(WaitFor("sound Player: Creak", 150) % 10, 0, 1);
 		Assert.DoesNotContain("Chirp", Printed());
+		// A tree of its own creaks for the player's fear too.
+		WaitFor("sound Tree: Creak", 150);
 	}
 
 	[Theory]
