@@ -22,12 +22,12 @@ public class SpawnController : MonoBehaviour {
 			                                      spo.transform.position.z);
 		}
 
-		GameObject[] pl = GameObject.FindGameObjectsWithTag ("Animal");
-		foreach (GameObject plo in pl) {
+		GameObject[] animals = GameObject.FindGameObjectsWithTag ("Animal");
+		foreach (GameObject animal in animals) {
 			// Lifts animals 2 units above the terrain so their controllers start above the ground.
-			plo.transform.position = new Vector3(plo.transform.position.x,
-			                                     Terrain.activeTerrain.SampleHeight(plo.transform.position) + 2,
-			                                     plo.transform.position.z);
+			animal.transform.position = new Vector3(animal.transform.position.x,
+			                                        Terrain.activeTerrain.SampleHeight(animal.transform.position) + 2,
+			                                        animal.transform.position.z);
 		}
 	}
 
@@ -77,12 +77,12 @@ public class SpawnController : MonoBehaviour {
 			}
 		}
 
-		foreach (Collider layer in colliders) {
-			if (layer == nearest) {
+		foreach (Collider collider in colliders) {
+			if (collider == nearest) {
 				continue;
 			}
 
-			GameObject sp = layer.gameObject;
+			GameObject sp = collider.gameObject;
 			if (sp.tag == "SpawnPoint") {
 				SpawnPoint spoint = sp.GetComponent("SpawnPoint") as SpawnPoint;
 				if (!lastVisited.Contains(spoint)) {

@@ -19,23 +19,23 @@ public class SpawnPoint : MonoBehaviour
 	/* Randomly shuffles the first three statues */
 	void Shuffle(GameObject[] statues)
 	{
-		GameObject aIndex;
+		GameObject picked;
 		// Each pass swaps a random entry into slots 0, 1 and 2 in turn, so the array needs at
 		// least three elements. Random.value can be 1.0, which would index one past the end.
 		int randomIndex = Mathf.FloorToInt ( statues.Length * Random.value );
-		aIndex = statues [randomIndex];
+		picked = statues [randomIndex];
 		statues [randomIndex] = statues [0];
-		statues [0] = aIndex;
+		statues [0] = picked;
 		
 		randomIndex = Mathf.FloorToInt ( statues.Length * Random.value );
-		aIndex = statues [randomIndex];
+		picked = statues [randomIndex];
 		statues [randomIndex] = statues [1];
-		statues [1] = aIndex;
+		statues [1] = picked;
 		
 		randomIndex = Mathf.FloorToInt ( statues.Length * Random.value );
-		aIndex = statues [randomIndex];
+		picked = statues [randomIndex];
 		statues [randomIndex] = statues [2];
-		statues [2] = aIndex;
+		statues [2] = picked;
 	}
 	
 	/* Spawnable calls this when it is interacted with */
