@@ -47,8 +47,7 @@ public class BaseEnemy : IInteractible {
 	}
 
 	protected Player GetPlayer() {
-		var pl = GameObject.FindGameObjectWithTag("Player").GetComponent("Player") as Player;
-		return pl;
+		return GameObject.FindGameObjectWithTag("Player").GetComponent("Player") as Player;
 	}
 	
 	/// <summary>

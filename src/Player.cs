@@ -159,7 +159,7 @@ public class Player : MonoBehaviour {
 				continue;
 			}
 
-			((MonoBehaviour)monoBehaviour).enabled = false;
+			monoBehaviour.enabled = false;
 		}
 	}
 
@@ -462,8 +462,7 @@ public class Player : MonoBehaviour {
 	private void ActivateNight() {
 		RenderSettings.skybox = nightSky;
 
-		var anim = getAnimation ();
-		anim.Play ("ALittleTired");
+		getAnimation ().Play ("ALittleTired");
 
 		RenderSettings.fog = true;
 		RenderSettings.fogMode = FogMode.Exponential;
